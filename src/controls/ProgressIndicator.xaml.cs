@@ -1,0 +1,39 @@
+using System.Runtime.CompilerServices;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Belvara.controls
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProgressIndicator : ContentView
+    {
+        /// <summary>
+        /// Defaults to OneWayToSource, so a binding on IsRunning carries this control's value out
+        /// to its source.
+        /// </summary>
+        public static readonly BindableProperty RunningProperty =
+            BindableProperty.Create("IsRunning", typeof(bool), typeof(ProgressIndicator), false, BindingMode.OneWayToSource);
+
+        public bool IsRunning
+        {
+            get { return (bool)GetValue(RunningProperty); }
+            set { SetValue(RunningProperty, value); }
+        }
+
+        public ProgressIndicator()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            // Only IsRunning changes are copied onto the spinner; other property names pass
+            // through untouched.
+            if (propertyName == RunningProperty.PropertyName)
+            {
+                progressbar.IsRunning = IsRunning;
+            }
+        }
+    }
+}
