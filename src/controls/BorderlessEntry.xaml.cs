@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 namespace Belvara.controls
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class BorderlessEntry : Entry
+	public partial class BorderlessEntry : Xamarin.Forms.Entry
 	{
 		public BorderlessEntry ()
 		{

@@ -143,12 +143,12 @@ namespace Belvara.viewmodels
 
                 if (asistir)
                 {
-                    var result = await api.EventoMarcarAsistencia(pon);
+                    await api.EventoMarcarAsistencia(pon);
                     Plugin.LocalNotifications.CrossLocalNotifications.Current.Show("Recordatorio", evento.evenNombre, evento.evenId, evento.FechaInicioObj - TimeSpan.FromMinutes(45));
                 }
                 else
                 {
-                    var result = await api.EventoEliminarAsistencia(Evento.evenId);
+                    await api.EventoEliminarAsistencia(Evento.evenId);
                     Plugin.LocalNotifications.CrossLocalNotifications.Current.Cancel(evento.evenId);
 
                 }

@@ -7,7 +7,6 @@ using Belvara.services;
 using Belvara.configuration;
 using Belvara.utils;
 using Belvara.views;
-using Belvara.i18n;
 using Xamarin.Forms.Xaml;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Belvara.utils;
 using Belvara.configuration;
-using Belvara.i18n;
 using Xamarin.Forms;
 
 namespace Belvara.viewmodels

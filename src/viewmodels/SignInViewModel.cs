@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Belvara.i18n;
 using Belvara.utils;
 using Belvara.configuration;
 using Belvara.views;

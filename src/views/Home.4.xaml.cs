@@ -1,18 +1,11 @@
-using Belvara.Helpers;
 using Belvara.viewmodels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Belvara.views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Home : MasterDetailPage
     {
-        public Home()
-        {
-            this.InitializeComponent();
-        }
-
         /// <summary>
         /// Every call builds a new view tree, so no control is shared between cells.
         /// </summary>

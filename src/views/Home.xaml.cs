@@ -24,6 +24,9 @@ namespace Belvara.views
                 HomeViewModel model = new HomeViewModel(this, CloseDrawer);
                 BindingContext = model;
                 InitializeComponent();
+                navigationDrawerList.ItemTemplate = new DataTemplate(CreateNavigationDrawerItemCell);
+                eventList.ItemTemplate = new DataTemplate(CreateEventCell);
+                empresaList.ItemTemplate = EmpresaTemplate;
             }
             catch (Exception ex)
             {
@@ -78,7 +81,7 @@ namespace Belvara.views
             (sender as ListView).SelectedItem = null;
         }
         
-        void FirstTabSelected(object sender, int position)
+        void FirstTabSelected(object sender, EventArgs e)
         {
             // Reselecting the active tab does nothing, so the search text is not cleared again.
             if (CurrentPage == 0)
@@ -87,7 +90,7 @@ namespace Belvara.views
             SetPage(0);
         }
         
-        void SecondTabSelected(object sender, int position)
+        void SecondTabSelected(object sender, EventArgs e)
         {
             if (CurrentPage == 1)
                 return;
@@ -95,7 +98,7 @@ namespace Belvara.views
             SetPage(1);
         }
 
-        void ThirdTabSelected(object sender, int position)
+        void ThirdTabSelected(object sender, EventArgs e)
         {
             if (CurrentPage == 2)
                 return;

@@ -3,7 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Belvara.viewmodels;
-using Belvara.models;
+using Belvara.model;
 
 namespace Belvara.views
 {
