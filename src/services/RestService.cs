@@ -18,7 +18,7 @@ namespace Belvara.services
     public class RestService
     {
         HttpClient client;
-        private const string URL = "https://api.eventportal.example";
+        private static readonly string URL = Environment.GetEnvironmentVariable("BELVARA_API_URL") ?? "https://api.eventportal.example";
 
         public const string WEB_URL = "http://app.eventportal.example";
 
