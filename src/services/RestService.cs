@@ -161,6 +161,17 @@ namespace Belvara.services
             });
         }
 
+        public Task RecuperarContrasena(string email)
+        {
+            return Task.Run(() =>
+            {
+                var response = this.client.PostAsync("/api/representantes/RecuperarContrasena?email=" + HttpUtility.UrlEncode(email), null);
+
+                if (!response.Result.IsSuccessStatusCode)
+                    throw new Exception(response.Result.Content.ReadAsStringAsync().Result);
+            });
+        }
+
         public Task EventoEliminarAsistencia(int evenId)
         {
             return Task.Run(() =>
@@ -341,10 +352,10 @@ namespace Belvara.services
             {
                 var response = this.client.GetAsync("/api/representantes/GetMisEventos?userName=" + HttpUtility.UrlEncode(Constants.CurrentUser.repUserName));
                 
+                ValidateToken(response.Result);
+
                 if (!response.Result.IsSuccessStatusCode)
                     throw new Exception(response.Result.Content.ReadAsStringAsync().Result);
-
-                ValidateToken(response.Result);
 
                 var json = response.Result.Content.ReadAsStringAsync().Result;
 

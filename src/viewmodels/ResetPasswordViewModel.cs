@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using Belvara.utils;
 using Belvara.configuration;
+using Belvara.services;
 using Xamarin.Forms;
 
 namespace Belvara.viewmodels
@@ -9,6 +10,7 @@ namespace Belvara.viewmodels
     public class ResetPasswordViewModel : BaseViewModel
     {
         string mail;
+        RestService api;
 
         public string Mail
         {
@@ -29,8 +31,9 @@ namespace Belvara.viewmodels
         public ResetPasswordViewModel(Page page) : base(page)
         {
             RecoveryCommand = new Command(AttempRecoveryPassword);
+            api = new RestService();
         }
-        void AttempRecoveryPassword()
+        async void AttempRecoveryPassword()
         {
             try
             {
@@ -48,13 +51,13 @@ namespace Belvara.viewmodels
                     throw new Exception("El email no es valido!");
 
                 IsBusy = true;
-
-
-
+                await api.RecuperarContrasena(Mail);
+                await DisplayAlert("Aviso", "Te enviamos un email con las instrucciones para recuperar tu contraseña", "Aceptar");
+                await PopAsync(true);
             }
             catch (Exception ex)
             {
-                DisplayAlert("Aviso", ex.Message, "Aceptar");
+                await DisplayAlert("Aviso", ex.Message, "Aceptar");
             }
             finally
             {

@@ -70,7 +70,7 @@ namespace Belvara.Api
             {
                 var path = context.Request.Path.Value.ToLowerInvariant();
                 var auth = context.Request.Headers.Authorization.ToString();
-                if (path != "/api/representantes/login" && path != "/api/representantes/registrousuariomovil"
+                if (path != "/api/representantes/login" && path != "/api/representantes/registrousuariomovil" && path != "/api/representantes/recuperarcontrasena"
                     && !(auth.StartsWith("Bearer ") && tokens.ContainsKey(auth.Substring(7))))
                 {
                     context.Response.StatusCode = StatusCodes.Status401Unauthorized;
@@ -101,6 +101,10 @@ namespace Belvara.Api
                     return Results.Ok();
                 }
             });
+
+            app.MapPost("/api/representantes/RecuperarContrasena", (string email) =>
+                representantes.Any(r => string.Equals((string)r["repEmail"], email, StringComparison.OrdinalIgnoreCase))
+                    ? Results.Ok() : Error("No existe un usuario con ese email"));
 
             app.MapPut("/api/representantes/{repId:int}", (int repId, [FromBody] JsonObject rep) =>
             {
