@@ -392,6 +392,8 @@ namespace Belvara.viewmodels
                         {
                             await PushAsync(new views.BrowserPage("Acerca de esta app", DatosGenerales.link3));
                         }
+                        else
+                            await PushAsync(new views.AboutPage());
                         break;
                     case MenuItemId.MisSeminarios:
                         await PushAsync(new views.MisEventos(true));
