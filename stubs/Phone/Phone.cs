@@ -181,6 +181,9 @@ namespace Belvara.Phone
                 case ZXingBarcodeImageView barcode:
                     screen.AppendLine($"{barcode.BarcodeFormat} {barcode.Matrix?.Width}x{barcode.Matrix?.Height}: {barcode.BarcodeValue}");
                     return;
+                case WebView web:
+                    screen.AppendLine("WEB: " + (web.Source as UrlWebViewSource)?.Url);
+                    return;
                 case Label label:
                     if (!string.IsNullOrEmpty(label.Text))
                         screen.AppendLine(label.Text);
@@ -217,7 +220,7 @@ namespace Belvara.Phone
                     return;
                 case View view when tap != null:
                     var texts = Texts(view);
-                    screen.AppendLine(Touchable(texts == "" ? "<-" : texts, _ => tap.SendTapped(view)));
+                    screen.AppendLine(Touchable(texts == "" ? "<toque>" : texts, _ => tap.SendTapped(view)));
                     return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)

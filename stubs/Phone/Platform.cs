@@ -51,9 +51,11 @@ namespace Belvara.Phone
                         Console.WriteLine("ERROR: " + e);
                     }
                 }
-                else if (Volatile.Read(ref operations) <= 0 || waitingForUser())
+                else
                 {
-                    return;
+                    var waiting = waitingForUser();
+                    if (queue.Count == 0 && (waiting || Volatile.Read(ref operations) <= 0))
+                        return;
                 }
             }
         }
