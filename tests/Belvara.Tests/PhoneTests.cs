@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Belvara.configuration;
 using Belvara.model;
 using Belvara.utils;
@@ -23,6 +24,21 @@ namespace Belvara.Tests
             Constants.CurrentUser = null;
             Constants.InvalidToken = false;
             BaseViewModel.DatosGenerales = null;
+        }
+
+        /// <summary>Touches the first numbered item whose line holds the text, typing what is given.</summary>
+        protected static string Tap(Phone.Phone phone, string text, string typed = null)
+        {
+            var line = phone.Screen.Split('\n').First(l => l.StartsWith("[") && l.Contains(text));
+            var number = line.Substring(1, line.IndexOf(']') - 1);
+            return phone.Type(typed == null ? number : number + " " + typed);
+        }
+
+        /// <summary>Starts the app with the seeded user logged in, on Home.</summary>
+        protected Phone.Phone StartLoggedIn()
+        {
+            SaveUser("demo123");
+            return Phone.Phone.Start();
         }
 
         protected void SaveUser(string password)

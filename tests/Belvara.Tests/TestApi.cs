@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Belvara.Api;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -25,9 +26,14 @@ namespace Belvara.Tests
         /// <summary>Starts it anew from its seed data, forgetting the tokens it issued.</summary>
         public static void Restart()
         {
-            app?.StopAsync().Wait();
-            app = ApiServer.Build(WebApplication.CreateBuilder(new[] { "--urls=" + Url }));
-            app.StartAsync().Wait();
+            // Off the phone's main loop, which is not running while this waits.
+            Task.Run(async () =>
+            {
+                if (app != null)
+                    await app.StopAsync();
+                app = ApiServer.Build(WebApplication.CreateBuilder(new[] { "--urls=" + Url }));
+                await app.StartAsync();
+            }).Wait();
         }
 
         static int FreePort()
