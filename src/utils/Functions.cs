@@ -60,7 +60,7 @@ namespace Belvara.utils
 
         public static bool ValidateEmail(string email)
         {
-            Regex rx = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            Regex rx = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             if (String.IsNullOrWhiteSpace(email))
             {
                 return false;

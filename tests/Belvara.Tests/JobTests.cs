@@ -49,7 +49,7 @@ namespace Belvara.Tests
             Tap(phone, "Confirmar contraseña:", "clave1");
             Tap(phone, "Email:", "ana@malo");
             Assert.Contains("El email no es valido!", Tap(phone, "(Registrarse)"));
-            Tap(phone, "Email:", "ana@ejemplo.com");
+            Tap(phone, "Email:", "ana@ejemplo.info");
             Assert.Contains("El nombre de usuario ya existe", Tap(phone, "(Registrarse)"));
             Tap(phone, "Nombre de usuario:", "aruiz");
 
