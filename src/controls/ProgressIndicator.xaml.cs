@@ -8,11 +8,11 @@ namespace Belvara.controls
     public partial class ProgressIndicator : ContentView
     {
         /// <summary>
-        /// Defaults to OneWayToSource, so a binding on IsRunning carries this control's value out
-        /// to its source.
+        /// Defaults to OneWay, so a binding on IsRunning carries its source's value into this
+        /// control.
         /// </summary>
         public static readonly BindableProperty RunningProperty =
-            BindableProperty.Create("IsRunning", typeof(bool), typeof(ProgressIndicator), false, BindingMode.OneWayToSource);
+            BindableProperty.Create("IsRunning", typeof(bool), typeof(ProgressIndicator), false, BindingMode.OneWay);
 
         public bool IsRunning
         {
