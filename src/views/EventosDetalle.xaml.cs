@@ -38,7 +38,7 @@ namespace Belvara.views
                     break;
                 case Device.Android:
                     // The q part drops a pin at the coordinates, labelled with the place name.
-                    Device.OpenUri(new Uri(string.Format("geo:" + vm.Evento.EvenLatitud + "," + vm.Evento.EvenLongitud + "?q=" + vm.Evento.EvenLatitud + "," + vm.Evento.EvenLongitud + " (" + vm.Evento.evenLugar + ")")));
+                    Device.OpenUri(new Uri(string.Format("geo:{0},{1}?q={0},{1} ({2})", vm.Evento.EvenLatitud, vm.Evento.EvenLongitud, vm.Evento.evenLugar)));
                     break;
             }
         }
