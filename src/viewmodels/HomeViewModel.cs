@@ -427,6 +427,7 @@ namespace Belvara.viewmodels
             {
                 try
                 {
+                    await PopAsync();
                     if (!utils.Functions.IsConnectingToInternet)
                     {
                         await DisplayAlert("Aviso!", "No estar conectado a internet!", "Aceptar");
@@ -451,7 +452,6 @@ namespace Belvara.viewmodels
 
 
                     var result = await api.EventoPonchar(pon);
-                    await PopAsync();
 
                     if (result)
                     {
