@@ -107,7 +107,8 @@ namespace Belvara.viewmodels
             }
             catch (Exception e)
             {
-                ValidateTokenException(e);
+                if (ValidateTokenException(e))
+                    await DisplayAlert("Aviso!", "Fallo al cargar eventos, intente mas tarde", "Aceptar");
                 Console.Write(e.Message);
             }
             IsBusy = false;

@@ -503,7 +503,8 @@ namespace Belvara.viewmodels
             }
             catch(Exception e)
             {
-                ValidateTokenException(e);
+                if (ValidateTokenException(e))
+                    await DisplayAlert("Aviso!", e.Message, "Aceptar");
                 Console.Write(e.Message);
             }
             IsBusy = false;
