@@ -1,3 +1,4 @@
+using Belvara.enums;
 using Belvara.utils;
 using System;
 
@@ -25,7 +26,7 @@ namespace Belvara.model
         public string EventTags { get => "Tags: " + evenTags; set => evenTags = value; }
         public string representanteNombre { get; set; }
         public string auspiciado { get; set; }
-        public string tipoEventoDesc => evenTipo == 1 ? "Auspiciado por: " + auspiciado : "Impartido por: " + representanteNombre;
+        public string tipoEventoDesc => evenTipo == (int)TipoEvento.Evento ? "Auspiciado por: " + auspiciado : "Impartido por: " + representanteNombre;
 
         public bool TieneGeoReferencia => !string.IsNullOrWhiteSpace(evenLocalizacionGPS) && evenLocalizacionGPS != "0|0" && !string.IsNullOrEmpty(evenLocalizacionGPS);
 
@@ -81,7 +82,7 @@ namespace Belvara.model
         public string FechaInicio { get => Functions.FormatDate(this.evenFechaInicio, "d MMM yyyy - h:mm tt"); }
         public string EvenComentarioResume => this.evenComentario == null || this.evenComentario.Length <= 100 ? this.evenComentario : this.evenComentario.Substring(0, 100) + " ...";
 
-        public string EvenTipoDescripcion => evenTipo == 1 ? "EVENTO" : "SEMINARIO";
+        public string EvenTipoDescripcion => evenTipo == (int)TipoEvento.Evento ? "EVENTO" : "SEMINARIO";
 
         public string FechaInicioSinHora => Functions.FormatDate(this.evenFechaInicio, "d MMM yyyy");
 

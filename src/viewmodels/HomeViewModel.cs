@@ -318,16 +318,16 @@ namespace Belvara.viewmodels
         {
             MenuSource = new ObservableCollection<MenuItem>()
             {
-                new MenuItem(){Title="Cuenta",Icon="ic_account_circle_black_24dp",ItemId=3},
-                new MenuItem(){Title="Mi Plan",Icon="ic_date_range_black_24dp",ItemId=1},
-                new MenuItem(){Title="Mis Seminarios",Icon="ic_local_activity_black_24dp",ItemId=5},
-                new MenuItem(){Title="Check in",Icon="ic_crop_free_black_24dp",ItemId=2},
+                new MenuItem(){Title="Cuenta",Icon="ic_account_circle_black_24dp",ItemId=(int)MenuItemId.Cuenta},
+                new MenuItem(){Title="Mi Plan",Icon="ic_date_range_black_24dp",ItemId=(int)MenuItemId.MiPlan},
+                new MenuItem(){Title="Mis Seminarios",Icon="ic_local_activity_black_24dp",ItemId=(int)MenuItemId.MisSeminarios},
+                new MenuItem(){Title="Check in",Icon="ic_crop_free_black_24dp",ItemId=(int)MenuItemId.Checkin},
                 new MenuItem(){IsSeparator=true,ItemId=-1},
-                new MenuItem(){Title="Ofertas",Icon="ic_local_offer_black_24dp",ItemId=6},
-                new MenuItem(){Title="Quienes somos",Icon="ic_supervisor_account_black_24dp",ItemId=7},
-                new MenuItem(){Title="Acerca de esta App",Icon="ic_label_black_24dp",ItemId=4},
+                new MenuItem(){Title="Ofertas",Icon="ic_local_offer_black_24dp",ItemId=(int)MenuItemId.Ofertas},
+                new MenuItem(){Title="Quienes somos",Icon="ic_supervisor_account_black_24dp",ItemId=(int)MenuItemId.QuienesSomos},
+                new MenuItem(){Title="Acerca de esta App",Icon="ic_label_black_24dp",ItemId=(int)MenuItemId.AcercaDeApp},
                 new MenuItem(){IsSeparator=true,ItemId=-2},
-                new MenuItem(){Title="Cerrar sesión",Icon="ic_lock_black_24dp",ItemId=0},
+                new MenuItem(){Title="Cerrar sesión",Icon="ic_lock_black_24dp",ItemId=(int)MenuItemId.CerrarSesion},
             };
         }
         //Checking user
