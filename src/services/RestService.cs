@@ -335,7 +335,7 @@ namespace Belvara.services
         {
             return Task.Run(() =>
             {
-                var response = this.client.GetAsync($"api/Eventos/api/Eventos/GetByEmpresa/{empId.ToString()}");
+                var response = this.client.GetAsync($"api/Eventos/api/Eventos/GetByEmpresa/{empId}");
 
                 ValidateToken(response.Result);
 

@@ -63,7 +63,7 @@ namespace Belvara.viewmodels
         {
             get
             {
-                return !AsistenciaValidada ? false : true;
+                return AsistenciaValidada;
             }
             set
             {

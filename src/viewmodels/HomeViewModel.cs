@@ -436,13 +436,9 @@ namespace Belvara.viewmodels
                     if (IsBusy)
                         return;
                     IsBusy = true;
-                    int val = -1;
-                    var parsed = int.TryParse(evenId, out val);
-
-                    if (!parsed)
+                    if (!int.TryParse(evenId, out int id))
                         throw new Exception("No se encontro el evento para esta fecha");
 
-                    var id = int.Parse(evenId);
                     var pon = new EventosPonchar();
                     pon.repId = Constants.CurrentUser.repId;
                     pon.evenAsistira = true;

@@ -22,7 +22,7 @@ namespace Belvara.views
             }
             // Set before InitializeComponent so the XAML bindings resolve against the view model
             // when they are first applied.
-            BindingContext = new EmpresaDetalleViewModel(this, (model.Empresa)empresa);
+            BindingContext = new EmpresaDetalleViewModel(this, empresa);
             InitializeComponent();
         }
 

@@ -184,7 +184,7 @@ namespace Belvara.views
 			return new ViewCell { View = frame };
 		}
 
-		protected override async void OnDisappearing()
+		protected override void OnDisappearing()
 		{
 			base.OnDisappearing();
 		}

@@ -35,7 +35,6 @@ namespace Belvara.views
 
             if (verifyUser)
             {
-                verifyUser = false;
                 if (BindingContext is HomeViewModel viewModel)
                 {
                     viewModel.VerifyUser();

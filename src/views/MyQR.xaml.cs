@@ -22,7 +22,7 @@ namespace Belvara.views
             this.BarCodeView.BarcodeOptions.Width = 300;
             // Constants.CurrentUser must be set before this page is built; the QR encodes only the
             // rep id as text.
-            this.BarCodeView.BarcodeValue = (Constants.CurrentUser.repId.ToString());
+            this.BarCodeView.BarcodeValue = Constants.CurrentUser.repId.ToString();
         }
     }
 }
