@@ -238,7 +238,7 @@ namespace Belvara.viewmodels
 
 
         Action OnCloseDrawer;
-        public HomeViewModel(Page args,Action OnCloseDrawer) : base(args)
+        public HomeViewModel(Page page,Action OnCloseDrawer) : base(page)
         {
             this.OnCloseDrawer = OnCloseDrawer;
             Eventos = new List<Eventos>();

@@ -49,7 +49,7 @@ namespace Belvara.viewmodels
 
 
 
-        public LoginViewModel(Page args) : base(args)
+        public LoginViewModel(Page page) : base(page)
         {
             LogInCommand = new Command(AttempLogin);
             ResetPasswordCommand = new Command(GoResetPassword);
