@@ -11,13 +11,13 @@ namespace Belvara.controls
         /// Defaults to OneWay, so a binding on IsRunning carries its source's value into this
         /// control.
         /// </summary>
-        public static readonly BindableProperty RunningProperty =
+        public static readonly BindableProperty IsRunningProperty =
             BindableProperty.Create("IsRunning", typeof(bool), typeof(ProgressIndicator), false, BindingMode.OneWay);
 
         public bool IsRunning
         {
-            get { return (bool)GetValue(RunningProperty); }
-            set { SetValue(RunningProperty, value); }
+            get { return (bool)GetValue(IsRunningProperty); }
+            set { SetValue(IsRunningProperty, value); }
         }
 
         public ProgressIndicator()
@@ -30,7 +30,7 @@ namespace Belvara.controls
             base.OnPropertyChanged(propertyName);
             // Only IsRunning changes are copied onto the spinner; other property names pass
             // through untouched.
-            if (propertyName == RunningProperty.PropertyName)
+            if (propertyName == IsRunningProperty.PropertyName)
             {
                 progressbar.IsRunning = IsRunning;
             }
