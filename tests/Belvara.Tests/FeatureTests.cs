@@ -13,7 +13,7 @@ using ZXing.Net.Mobile.Forms;
 
 namespace Belvara.Tests
 {
-    public class JobTests : PhoneTests
+    public class FeatureTests : PhoneTests
     {
         [Fact]
         public void LogIn_SavesTheUserAndOpensHome_OrAlertsWhatIsWrong()
